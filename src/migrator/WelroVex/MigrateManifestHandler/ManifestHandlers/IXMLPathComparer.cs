@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using ZwWinBase.XMLParser;
+
+namespace WelroVex.ManifestHandlers
+{
+    public interface IXMLPathComparer
+    {
+        MigrateManifastReader.ManifastItemHandler FindHandler(Dictionary<ZwXML.XMLPath, MigrateManifastReader.ManifastItemHandler> dic, 
+                                                                        ZwXML.XMLPath key);
+    }
+}

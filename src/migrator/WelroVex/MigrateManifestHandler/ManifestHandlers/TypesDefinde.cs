@@ -1,0 +1,11 @@
+namespace WelroVex
+{
+    public interface IAdditionalFilesMigrater
+    {
+        ZwCadVer FromVersion { get; }
+        ZwCadVer ToVersion { get; }
+        AppLanguage CurrentLanguage { get; }
+
+        void Migrate();
+    }
+}
