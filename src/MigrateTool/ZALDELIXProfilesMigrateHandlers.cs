@@ -6,14 +6,13 @@ using System.IO;
 using WelroVex.ManifestHandlers.ZaldelixMigrate;
 using ZwXML;
 using ZcUd;
-using WelroVex.ManifestHandlers.Cui;
 using ZwRibbonBase;
 
 namespace WelroVex.ManifestHandlers {
-    public class ZALDELIXProfilesMigrateHandlers : ZALDELIXProfilesMigrateHandlersBase {
+    public class ZALDELIXProfilesMigrateHandlers : ZWCADProfilesMigrateHandlersBase {
         CuiTreeNodeList m_srcCuiTreeNodeList = new CuiTreeNodeList();
         CuiTreeNodeList m_destCuiTreeNodeList = new CuiTreeNodeList();
-        public ZALDELIXProfilesMigrateHandlers(ZaldeLixVer handleVer, ZaldeLixMigrateContext ctx, ProgressService ProgressSvc)
+        public ZALDELIXProfilesMigrateHandlers(ZwCadVer handleVer, ZwCadMigrateContext ctx, ProgressService ProgressSvc)
             : base(handleVer, ctx, ProgressSvc) { }
         public override void InitializeHandlers() {
             base.InitializeHandlers();
@@ -32,23 +31,23 @@ namespace WelroVex.ManifestHandlers {
             AddElmLineHandler(m_CustomResFilePath, IgnorePathHandler);
         }
 
-        protected void ToolPalettePathHandler(ZaldeLixMigrateContext ctx, Element elm, XMLPath xPath) {
+        protected void ToolPalettePathHandler(ZwCadMigrateContext ctx, Element elm, XMLPath xPath) {
             if (ctx == null || elm == null || string.IsNullOrEmpty(elm.Value)) return;
             if (!ctx.MigrationConfig.HasFlag(FileType.ToolPalette)) return;
 
             ProgressSvc.Notify(string.Format(MigResourceUtil.GetString("MigratingFiles"), MigResourceUtil.GetString("MDLGToolpalette")));
 
-            string strConfig = ctx.ZaldeLixConfigFilesRoot(ctx.CurrentVersion, ctx.CurrentLanguage, false);
+            string strConfig = ctx.ZwCadConfigFilesRoot(ctx.CurrentVersion, ctx.CurrentLanguage, false);
             string strSupportPath = strConfig + "\\Support\\";
 
             List<string> sToolPaletteSearchExts1 = sToolPaletteSearchExts.ToList();
             sToolPaletteSearchExts1.Add("*.ztc");
 
             //备份文件夹处理
-            string strToolpalettePath = ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage) + "\\Default\\Config";
+            string strToolpalettePath = ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage) + "\\Default\\Config";
             string[] sToolPaletteBackupPaths = MigrateFileUtility.GetAbsolutePathFromRegister(ctx, strToolpalettePath, elm.Name).Split(new char[] { ';' });
             for (int i = 0; i < sToolPaletteBackupPaths.Length; i++)
-                MigrateFileUtility.SimpleFileBackup(ctx, sToolPaletteBackupPaths[i], sToolPaletteSearchExts1.ToArray(), SearchOption.AllDirectories);
+                MigrateFileUtility.SimpleFileBackup(ctx, sToolPaletteBackupPaths[i], sToolPaletteSearchExts1.ToArray(), SearchOption.AllDirectories, null, true);
 
             //文件夹处理
             //文件夹组合并备份处理
@@ -86,25 +85,25 @@ namespace WelroVex.ManifestHandlers {
 
                 string strToolPaletteImages = strToolpaletteValue + "\\Palettes\\Images"; //需要备份和覆盖
                 string strToolPaletteImageDestPath = null;
-                SimpleSearchPathCopyFileHandler(ctx, strToolPaletteImages, FileType.ToolPalette, sToolPaletteSearchExts, SearchOption.TopDirectoryOnly, out strToolPaletteImageDestPath);
+                SimpleSearchPathCopyFileHandler(ctx, strToolPaletteImages, FileType.ToolPalette, sToolPaletteSearchExts, SearchOption.TopDirectoryOnly, out strToolPaletteImageDestPath, true);
 
                 elm.Value = strDirectoryToToolPalette;
 
                 //写注册表路径： d:\Support\Config\Palettes  d:\Support\Config\Palettes_1\Palettes
                 try {
-                    string strPathName = ctx.ZaldeLixConfigFilesRoot(ctx.CurrentVersion, ctx.CurrentLanguage, true) + "Support\\Profiles\\Default\\Profile.xml";
+                    string strPathName = ctx.ZwCadConfigFilesRoot(ctx.CurrentVersion, ctx.CurrentLanguage, true) + "Support\\Profiles\\Default\\Profile.xml";
                     if (File.Exists(strPathName))
                         ZwWinBase.FileSystem.File.DeleteFile(strPathName);
                     if (i == 0)
-                        MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), false);
+                        MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), false);
                     else
-                        MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), true);
+                        MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), true);
                 } catch (Exception ex) {
                     ExceptionHandlerUtility.HandleSysException(ctx, ex);
                 }
             }
         }
-        protected void CUIXPathHandler(ZaldeLixMigrateContext ctx, Element elm, XMLPath xPath) {
+        protected void CUIXPathHandler(ZwCadMigrateContext ctx, Element elm, XMLPath xPath) {
             if (!ctx.MigrationConfig.HasFlag(FileType.CUIX)) return;
             ProgressSvc.Notify(string.Format(MigResourceUtil.GetString("MigratingFiles"), MigResourceUtil.GetString("MDLGCUIX")));
             var strSrcCuiPath = GetUnhandledFileName(elm.Value);
@@ -165,7 +164,7 @@ namespace WelroVex.ManifestHandlers {
             }
         }
 
-        public void CUIXPathHandler(ZaldeLixMigrateContext ctx, string sSrcCUIXPath, string sDestCUIXPath,string sCuixName="ZALDELIX.CUIX") {
+        public void CUIXPathHandler(ZwCadMigrateContext ctx, string sSrcCUIXPath, string sDestCUIXPath,string sCuixName="ZALDELIX.CUIX") {
             if (!ctx.MigrationConfig.HasFlag(FileType.CUIX)) return;
             var strSrcCuiPath = GetUnhandledFileName(sSrcCUIXPath);
             if (strSrcCuiPath == null) return;
@@ -207,12 +206,12 @@ namespace WelroVex.ManifestHandlers {
             CustomCUIXPathHandler(srcInfos, ctx, sDestCUIXPath, true,sCuixName);
         }
 
-        protected void CustomCUIXPathHandler(Dictionary<string, string> srcInfos, ZaldeLixMigrateContext ctx, string destCUIXPath,bool bIsMargeWorkspace,string sCuixName= "ZALDELIX.CUIX") {
+        protected void CustomCUIXPathHandler(Dictionary<string, string> srcInfos, ZwCadMigrateContext ctx, string destCUIXPath,bool bIsMargeWorkspace,string sCuixName= "ZALDELIX.CUIX") {
             if (ProgressSvc != null) {
                 ProgressSvc.Notify("");
             }
             //每产品的CUIX文件名是固定的"ZALDELIX.CUIX"
-            string destSrcCUIXPath = ctx.ZaldeLixProductUserDataCacheSupportPath(ctx.CurrentVersion, ctx.CurrentLanguage, true) + sCuixName;
+            string destSrcCUIXPath = ctx.ZwCadProductUserDataCacheSupportPath(ctx.CurrentVersion, ctx.CurrentLanguage, true) + sCuixName;
 
             Manager cuiManager = Manager.GetManager();
 
@@ -855,13 +854,13 @@ namespace WelroVex.ManifestHandlers {
             }
         }
 
-        private void WSCURRENTPathHandler(ZaldeLixMigrateContext ctx, Element elm, XMLPath xPath) {
+        private void WSCURRENTPathHandler(ZwCadMigrateContext ctx, Element elm, XMLPath xPath) {
             if (ctx == null || elm == null || string.IsNullOrEmpty(elm.Value)) return;
             if (!ctx.MigrationConfig.HasFlag(FileType.CUIX)) return;
             var newName = getWorkSpaceMigrateName(elm.Value);
             if (newName != null) {
                 elm.Value = newName;
-                MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), false);
+                MigrateRegistryUtility.WriteRegistry(ctx, elm, ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), false);
             }
         }
 

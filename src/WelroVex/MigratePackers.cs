@@ -62,13 +62,13 @@ namespace WelroVex.Packers
 
         protected ZwXML.Document m_DirInfo = null;
 
-        private ZaldeLixMigrateContext m_migCtx = null;
+        private ZwCadMigrateContext m_migCtx = null;
 
         private ProgressService m_prService = null;
         #endregion
 
         #region constructors
-        public ZwAppConfigPackerBase(ZaldeLixMigrateContext ctx, ProgressService prService)
+        public ZwAppConfigPackerBase(ZwCadMigrateContext ctx, ProgressService prService)
         {
             m_migCtx = ctx;
             m_prService = prService;
@@ -80,7 +80,7 @@ namespace WelroVex.Packers
         { get { return MigrateContext.CurrentLanguage; } }
 
         //context object
-        public ZaldeLixMigrateContext MigrateContext
+        public ZwCadMigrateContext MigrateContext
         { get { return m_migCtx; } }
 
         public System.IO.Stream MediaStream
@@ -254,7 +254,7 @@ namespace WelroVex.Packers
 
         protected abstract void EndPacking();
 
-        public abstract ZaldeLixVer Version
+        public abstract ZwCadVer Version
         { get; }
 
         public abstract int CompressLevel

@@ -2,6 +2,7 @@ using ZwBase;
 using System;
 using System.IO;
 using Microsoft.Win32;
+using ZwWinBase;
 using ZwXML;
 using ZwXMLWin;
 using IOPath = System.IO.Path;
@@ -204,7 +205,7 @@ namespace WelroVex
 
         protected void UpdateTimeStamp(DateTime datetime)
         {
-            ZaldeLixMigrateContext ctx = WelroVexApp.GetMigApp().MigrateContext;
+            ZwCadMigrateContext ctx = WelroVexApp.GetMigApp().MigrateContext;
             //Get tmp xml file
             string strTmpXMLEvidenceFile = IOPath.GetTempFileName();
             if (string.IsNullOrEmpty(strTmpXMLEvidenceFile))
@@ -215,7 +216,7 @@ namespace WelroVex
 
             using (ZwXML.Document xmlDoc = new ZwXML.Document(new SystemRegistryValidatorFactory()))
             {
-                string path = ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage);
+                string path = ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage);
                 RegistryKey rk = SystemRegistry.OpenRegistry(path, true, false);
                 using (SystemRegisterDeserializer deserialize = new SystemRegisterDeserializer(rk))
                 {

@@ -11,15 +11,15 @@ namespace WelroVex
         ZwXML.Document m_profile = null;
         private string[] m_profilesName = null;
 
-        public ZwProfiles( ZaldeLixMigrateContext ctx )
+        public ZwProfiles( ZwCadMigrateContext ctx )
         {
-            RegistryKey rootKey = SystemRegistry.OpenRegistry(ctx.ZaldeLixProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), true, false);
-            if (rootKey == null) throw new ZaldeLixMustHaveBeenRunAtLeastOnce(ctx.CurrentDisplayName);
+            RegistryKey rootKey = SystemRegistry.OpenRegistry(ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage), true, false);
+            if (rootKey == null) throw new ZwCADMustHaveBeenRunAtLeastOnce(ctx.CurrentDisplayName);
             initialize(rootKey,ctx);
             ctx.Profiles = this;
         }
 
-        protected void initialize(RegistryKey rootKey,ZaldeLixMigrateContext ctx)
+        protected void initialize(RegistryKey rootKey,ZwCadMigrateContext ctx)
         {
             if (rootKey == null) throw new ZwBase.InvalidArgException(GetType().FullName, "initialize", "rootKey");
             SystemRegisterDeserializer deserializer = new SystemRegisterDeserializer(rootKey);

@@ -7,8 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using ZwWinBase;
-using ZwWinBase.ConfigData;
-using ZwWinBase.CommandLine;
 using ZwXML;
 using WelroVex;
 
@@ -588,8 +586,8 @@ namespace WelroVex
                             for (int k = 0; k < oldCmdList[i].CmdParameter.Count; k++)
                             {
                                 if (StrRemoveSpace(oldCmdList[i].CmdParameter[k]) == StrRemoveSpace(destCmdList[j].CmdParameter[k])) count++;
-                                if (count == oldCmdList[i].CmdParameter.Count) bContain = true;
                             }
+                            if (count == oldCmdList[i].CmdParameter.Count) bContain = true;
 
                         }
                         if (bContain) { break; }

@@ -1,9 +1,7 @@
-using Solvodor.Tool.ZWCAD.Database;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.IO;
 using System.Windows;
-using ZcuiLib.SimpleProgressUtility;
 using FileSystem = ZwWinBase.FileSystem;
 
 namespace WelroVex.Packers

@@ -1,5 +1,3 @@
-using Solvodor.Com.DataBase;
-using Solvodor.Tool.ZWCAD.Database;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,17 +2,13 @@ using System;
 using ZwXML;
 using ZwBase;
 using System.Xml;
-using ZwCoreUI;
 using System.Windows;
 using ZcUd;
-using System.Windows.Media.Animation;
 using System.Windows.Media.TextFormatting;
-using ZwDialog;
-using ZwPaletteRes;
 
 namespace WelroVex.ManifestHandlers
 {
-    public abstract class ZWCADMigrateFuncManifestHandlerBase :ZWCADMigrateManifestHandlerBase
+    public abstract class ZWCADMigrateFuncManifestHandlerBase :ZALDELIXMigrateManifestHandlerBase
     {
         /// <summary>
         /// 系统变量当前版本所注册的系统文件名，若无法取得，则按照强制赋值！
@@ -97,11 +93,11 @@ namespace WelroVex.ManifestHandlers
             m_CurVer = m_ModVersion;
             if (m_CurVer == null)
             {
-                if(handleVer.value() == "ZWCAD_2018")
+                if(handleVer.value() == "ZALDELIX_2018")
                 {
                     m_CurVer = new Version("18.0");
                 }
-                else if (handleVer.value() == "ZWCAD_2019")
+                else if (handleVer.value() == "ZALDELIX_2019")
                 {
                     m_CurVer = new Version("19.0");
                 }

@@ -56,8 +56,8 @@ namespace WelroVex.ManifestHandlers {
         }
         #endregion
         public abstract void InitializeHandlers();
-        public abstract ZaldeLixVer CurrentVersion { get; }
-        public abstract ZaldeLixVer FromVersion { get; }
+        public abstract ZwCadVer CurrentVersion { get; }
+        public abstract ZwCadVer FromVersion { get; }
         #region Reg Profile XMLPath Handler
         Dictionary<XMLPath, MigrateManifastReader.ManifastItemHandler> m_beginHandlers = null;
         Dictionary<XMLPath, MigrateManifastReader.ManifastItemHandler> m_elmHandlers = null;

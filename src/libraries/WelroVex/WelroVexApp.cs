@@ -35,17 +35,17 @@ namespace WelroVex
         IMigratorManager m_migMgr = null;
         IMigratorFactory m_migFactory = null;
         Assembly m_migMgrAssembly = null;
-        ZaldeLixMigrateContext m_migCtx = null;
+        ZwCadMigrateContext m_migCtx = null;
         #endregion | Mgr |
 
         #region Current Context Info
-        private ZaldeLixVer m_fromVer = ZaldeLixVer.Unkown;
-        private ZaldeLixVer m_curVer = ZaldeLixVer.Unkown;
+        private ZwCadVer m_fromVer = ZwCadVer.Unkown;
+        private ZwCadVer m_curVer = ZwCadVer.Unkown;
         private AppLanguage m_curLan = AppLanguage.unknow;
         private WhoStartup m_startupFrom = WhoStartup.kClickNativeExe;
         private string m_curProduct = "ZALDELIX";
 
-        public ZaldeLixMigrateContext MigrateContext
+        public ZwCadMigrateContext MigrateContext
         {
             get
             {
@@ -56,12 +56,12 @@ namespace WelroVex
         /// <summary>
         /// 配置文件的来源版本
         /// </summary>
-        public ZaldeLixVer FromVersion
+        public ZwCadVer FromVersion
         {
             get { return m_fromVer; }
             set { m_fromVer = value; }
         }
-        public ZaldeLixVer CurrentVersion
+        public ZwCadVer CurrentVersion
         {
             get { return m_curVer; }
             set { m_curVer = value; }
@@ -158,7 +158,7 @@ namespace WelroVex
         public bool AppInitialize()
         {
             if (string.IsNullOrEmpty(CurrentProduct) ||
-                ZaldeLixVer.Unkown.value() == CurrentVersion.value() ||
+                ZwCadVer.Unkown.value() == CurrentVersion.value() ||
                 AppLanguage.unknow == CurrentLanguage || 
                 AppOperation.Invalid == Operation)
                 return false;
@@ -166,18 +166,18 @@ namespace WelroVex
             if (!InitialResource(CurrentLanguage))
                 return false;
             
-            m_migCtx = new ZaldeLixMigrateContext(new ZwMigrateReporter(), CurrentVersion, CurrentLanguage, CurrentProduct);
+            m_migCtx = new ZwCadMigrateContext(new ZwMigrateReporter(), CurrentVersion, CurrentLanguage, CurrentProduct);
 
-            if (WhoStartup.kZaldelix == m_startupFrom)
+            if (WhoStartup.kZwcad == m_startupFrom)
                 WirteRegForMigrate(MigrateState.kNoNeedMigrated);
 
-            ZaldeLixMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
+            ZwCadMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
             if (null == bpi)
                 throw new ApplicationConfigException(string.Format(MigResourceUtil.GetString("ProductNotInstalled"), CurrentVersion.value(), CurrentLanguage.ToString()));
 
             m_regProfiles = new ZwProfiles(m_migCtx);
 
-            if (WhoStartup.kZaldelix != m_startupFrom)
+            if (WhoStartup.kZwcad != m_startupFrom)
                 CheckIfProcessIsRunning(bpi);
 
             if (AppOperation.Migrate == Operation && !CheckFinshedMigrated())
@@ -188,10 +188,10 @@ namespace WelroVex
 
         public bool AppInitializeSilently()
         {
-            ZaldeLixMigrateContext.BasicProductInfo bpi = null;
+            ZwCadMigrateContext.BasicProductInfo bpi = null;
             try
             {
-                if (ZaldeLixVer.Unkown.value() == CurrentVersion.value() ||
+                if (ZwCadVer.Unkown.value() == CurrentVersion.value() ||
                     AppLanguage.unknow == CurrentLanguage ||
                     string.IsNullOrEmpty(CurrentProduct))
                 {
@@ -207,7 +207,7 @@ namespace WelroVex
                     return false;
                 }
 
-                m_migCtx = new ZaldeLixMigrateContext(new SilentReporter(this), CurrentVersion, CurrentLanguage, CurrentProduct);
+                m_migCtx = new ZwCadMigrateContext(new SilentReporter(this), CurrentVersion, CurrentLanguage, CurrentProduct);
                                  
                 m_regProfiles = new ZwProfiles(m_migCtx);
                 m_migCtx.Profiles = m_regProfiles; 
@@ -271,7 +271,7 @@ namespace WelroVex
         }
 
 
-        protected void CheckIfProcessIsRunning(ZaldeLixMigrateContext.BasicProductInfo bpi)
+        protected void CheckIfProcessIsRunning(ZwCadMigrateContext.BasicProductInfo bpi)
         {
             if (null == bpi)
                 return;
@@ -337,7 +337,7 @@ namespace WelroVex
                 throw new Exception("error");
             }
 
-            string strUserRoot = m_migCtx.ZaldeLixProductSettingUserConfigRegistryEntry(CurrentVersion, CurrentLanguage);
+            string strUserRoot = m_migCtx.ZwCadProductSettingUserConfigRegistryEntry(CurrentVersion, CurrentLanguage);
             if(string.IsNullOrEmpty(strUserRoot))
             {
                 throw new Exception("error");
@@ -435,7 +435,7 @@ namespace WelroVex
                 List<ILCCPolicy> policys = new List<ILCCPolicy>()
                 {
                     new ZCSFileExistsPolicy(PackPath),
-                    new LocalEvidencePolicy(LocalEvidenceXMLFilePath, PackPath, MigrateContext.ZaldeLixProductProfileRegistryEntry(CurrentVersion, CurrentLanguage), MigrateContext.MigrationConfig)
+                    new LocalEvidencePolicy(LocalEvidenceXMLFilePath, PackPath, MigrateContext.ZwCadProductProfileRegistryEntry(CurrentVersion, CurrentLanguage), MigrateContext.MigrationConfig)
                 };
 
                 eLCCResult lccRet = new Justice(policys).Adjudge();
@@ -481,7 +481,7 @@ namespace WelroVex
             try
             {
                 #region ZALDELIX.CUIX
-                string cuiPath = MigrateContext.ZaldeLixConfigFilesRoot(MigrateContext.CurrentVersion,
+                string cuiPath = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
                                                                        MigrateContext.CurrentLanguage, true) + @"Support\ZALDELIX.CUIX";
 
                 if(!File.Exists(cuiPath))
@@ -499,7 +499,7 @@ namespace WelroVex
 
                 #endregion
                 #region ZWCADSTD.CUIX
-                string cuiStdPath = MigrateContext.ZaldeLixConfigFilesRoot(MigrateContext.CurrentVersion,
+                string cuiStdPath = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
                                                                        MigrateContext.CurrentLanguage, true) + @"Support\ZWCADSTD.CUIX";
 
                 if(!File.Exists(cuiStdPath))
@@ -516,7 +516,7 @@ namespace WelroVex
                 CopyTempCuixToAppdata(tempCuiStdPath, cuiStdPath);
                 #endregion
                 #region ZALDELIX365.CUIX
-                string cui365Path = MigrateContext.ZaldeLixConfigFilesRoot(MigrateContext.CurrentVersion,
+                string cui365Path = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
                                                                        MigrateContext.CurrentLanguage, true) + @"Support\ZALDELIX365.CUIX";
 
                 if(!File.Exists(cui365Path))
@@ -687,7 +687,7 @@ namespace WelroVex
 
         protected string GetMigratorMgrFactoryNameOfCurrentVersion()
         {
-            if ((m_curVer.key() > ZaldeLixVer.Earlier.key()) && (m_curVer.key() < ZaldeLixVer.Later.key()))
+            if ((m_curVer.key() > ZwCadVer.Earlier.key()) && (m_curVer.key() < ZwCadVer.Later.key()))
             {
                 return "EvviBex.ZaldelixMigratorManagerFactory";
             }
@@ -757,7 +757,7 @@ namespace WelroVex
 
         private string GetPackFileName()
         {
-            ZaldeLixMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
+            ZwCadMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
             if (null == bpi && CurrentProduct.Equals("ZALDELIX", StringComparison.CurrentCultureIgnoreCase))
                 throw new ApplicationConfigException(string.Format(MigResourceUtil.GetString("ProductNotInstalled"), m_curVer.value(), m_curLan.ToString()));
 
@@ -800,7 +800,7 @@ namespace WelroVex
 
         protected FileType GetSyncCustomSttingItemsFlag()
         {
-            string regEntryUser = MigrateContext.ZaldeLixProductSettingUserConfigRegistryEntry(CurrentVersion, CurrentLanguage);
+            string regEntryUser = MigrateContext.ZwCadProductSettingUserConfigRegistryEntry(CurrentVersion, CurrentLanguage);
             if (!string.IsNullOrEmpty(regEntryUser))
             {
                 string regRoot = regEntryUser + @"\Config";
@@ -858,7 +858,7 @@ namespace WelroVex
         {
             try
             {
-                string regRootKey = m_migCtx.ZaldeLixProductRegistryRootEntry(CurrentVersion, CurrentLanguage);
+                string regRootKey = m_migCtx.ZwCadProductRegistryRootEntry(CurrentVersion, CurrentLanguage);
 
                 Microsoft.Win32.RegistryKey migStateRootKey = ZwWinBase.SystemRegistry.OpenRegistry(regRootKey, false, true);
                 if (null != migStateRootKey)
@@ -891,7 +891,7 @@ namespace WelroVex
         {
             try
             {
-                string regRootKey = m_migCtx.ZaldeLixProductRegistryRootEntry(CurrentVersion, CurrentLanguage);
+                string regRootKey = m_migCtx.ZwCadProductRegistryRootEntry(CurrentVersion, CurrentLanguage);
 
                 Microsoft.Win32.RegistryKey regRoot = ZwWinBase.SystemRegistry.OpenRegistry(regRootKey, false, false);
                 if (null == regRoot)
@@ -906,7 +906,7 @@ namespace WelroVex
                 }
                 regRoot.Close();
 
-                ZaldeLixMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
+                ZwCadMigrateContext.BasicProductInfo bpi = m_migCtx.CurBasicProductInfo;
                 MigrateState state = (MigrateState)val;
                 if (MigrateState.kMigrated == state)
                 {

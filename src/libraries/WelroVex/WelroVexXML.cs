@@ -39,10 +39,10 @@ namespace WelroVex
                 return doc;
             return null;
         }
-        public static XmlDocument MigrateXMLReader(ZaldeLixVer targetVer, ZaldeLixMigrateContext ctx)
+        public static XmlDocument MigrateXMLReader(ZwCadVer targetVer, ZwCadMigrateContext ctx)
         {
             string strPllDir = string.Empty;
-            string activatedProInstallPath = ctx.ZaldeLixProductInstallPath(targetVer, ctx.CurrentLanguage, true);
+            string activatedProInstallPath = ctx.ZwCadProductInstallPath(targetVer, ctx.CurrentLanguage, true);
             if (!string.IsNullOrEmpty(activatedProInstallPath) && Directory.Exists(activatedProInstallPath))
                 strPllDir = activatedProInstallPath + sWelroVexXML;
 
@@ -55,7 +55,7 @@ namespace WelroVex
             #region For Version of before 2018, welrovex.xml was not existence.
             if (null == targetMigratorXML || !targetMigratorXML.HasChildNodes)
             {
-                return Zaldelix20182019ProfilesMoudleInfo.GetFormerProfilesMoudel(moduleName);
+                return Zwcad20182019ProfilesMoudleInfo.GetFormerProfilesMoudel(moduleName);
             }
             #endregion
 

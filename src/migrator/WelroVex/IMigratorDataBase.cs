@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using ZwWinBase;
-using ZwWinBase.XMLParser;
-using ZwDataBase;
 
 namespace WelroVex
 {

@@ -1,8 +1,6 @@
-using ZwDataBase;
 using WelroVex.Distributor;
-using WelroVex.Packer;
+using WelroVex.Packers;
 using ZwRibbonBase;
-using ZwWinBase.DevManager;
 
 namespace WelroVex
 {

@@ -2,7 +2,7 @@ using System;
 
 using ZwBase;
 using ZwWinBase;
-using WelroVex.Packer;
+using WelroVex.Packers;
 using WelroVex.Distributor;
 
 namespace WelroVex

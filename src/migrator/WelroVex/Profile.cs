@@ -1,5 +1,4 @@
 using System;
-using ZwWinBase.DevManager;
 
 namespace WelroVex
 {

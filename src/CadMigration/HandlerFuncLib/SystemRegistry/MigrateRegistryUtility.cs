@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using ZcuiDatabase;
 using ZwBase;
 using ZwWinBase;
 using System.Runtime.InteropServices;

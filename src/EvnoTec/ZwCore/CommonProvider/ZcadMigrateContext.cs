@@ -25,7 +25,7 @@ namespace WelroVex
             FileType.ToolPalette | FileType.Linetype | FileType.CmdAlias | FileType.DWGTemplate | FileType.FontReplaceMapping | 
             FileType.PlotConfig | FileType.Pmp | FileType.PrintStyle |  FileType.PlotStamp;
 
-        private readonly static String sRegistryProductName = "ZWCAD";
+        private readonly static String sRegistryProductName = "ZALDELIX";
         public class BasicProductInfo
         {
             public ZwCadVer appVer = ZwCadVer.Unkown; // ZWCAD的版本
@@ -44,7 +44,7 @@ namespace WelroVex
                 appLan = lan;
             }
         }
-        private FileType m_config = ZwCadMigrateContext.FileType.Default;
+        private FileType m_config = FileType.Default;
         private List<BasicProductInfo> m_installedProducts = null;
         private BasicProductInfo m_curBasicProductInfo = null;
 
@@ -237,6 +237,7 @@ namespace WelroVex
         }
         public void DefaultMigrateItem(ZwCadVer ver)
         {
+            MigrationConfig = sRecommandMigrateItem2012 & GetMigratableTypes(ver, CurrentLanguage);
         }
         /// <summary>
         /// 写日志
@@ -702,9 +703,9 @@ namespace WelroVex
         public string[] GetCustomCuixFile(string mainCuixFilePath)
         {
             List<String> strList = new List<String>();
-            WelroVex.ManifestHandlers.ZwcadMigrate.Manager curManager = WelroVex.ManifestHandlers.ZwcadMigrate.Manager.GetManager();
+            WelroVex.ManifestHandlers.ZaldelixMigrate.Manager curManager = WelroVex.ManifestHandlers.ZaldelixMigrate.Manager.GetManager();
             ZcUd.FilerStatus fileLoadind = curManager.loadCuix(mainCuixFilePath);
-            if(ZcUd.FilerStatus.kFileOk == fileLoadind)
+            if(ZcUd.FilerStatus.eOk == fileLoadind)
             {
                 Dictionary<String, ZcUd.Database> curCuixDict = curManager.InternalNamedDatabaseSet.NamedDicts;
                 foreach (ZcUd.Database database in curCuixDict.Values)

@@ -15,7 +15,7 @@ namespace WelroVex
                 if (str == null)
                     return String.Empty;
                 int ioff = str.IndexOf("20");
-                if (str.IndexOf("ZWCAD_", StringComparison.CurrentCultureIgnoreCase) != -1
+                if (str.IndexOf("ZALDELIX_", StringComparison.CurrentCultureIgnoreCase) != -1
                     && ioff != -1)
                 {
                     return str.Substring(ioff, 4);

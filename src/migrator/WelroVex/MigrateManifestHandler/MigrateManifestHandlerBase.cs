@@ -1,6 +1,3 @@
-using ZwWinBase.Extensions;
-using ZwWinBase.Log;
-using ZwWinBase.XMLParser;
 
 namespace WelroVex
 {

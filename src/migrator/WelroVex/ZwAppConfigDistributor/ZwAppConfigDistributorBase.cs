@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZwBase;
 using ZwWinBase;
-using ZwWinBase.Excep;
 using ZwWinBase.FileSystem;
-using ZwWinBase.DialogControl;
-using ZwWinBase.XMLParser;
-using ZwDataBase;
 
 namespace WelroVex.Distributor
 {

@@ -1,7 +1,6 @@
 using System;
 using ZwBase;
 using ZwWinBase;
-using ZwDataBase;
 
 namespace WelroVex.Distributor
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZwWinBase.XMLParser;
 
 namespace WelroVex.ManifestHandlers
 {

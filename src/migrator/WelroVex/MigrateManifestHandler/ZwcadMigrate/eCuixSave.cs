@@ -1,4 +1,4 @@
-namespace WelroVex.ManifestHandlers.ZwcadMigrate
+namespace WelroVex.ManifestHandlers.ZaldelixMigrate
 {
     /// <summary>
     /// CUIX文件存储结果的枚举
