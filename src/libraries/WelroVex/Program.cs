@@ -16,6 +16,9 @@ namespace WelroVex
         {
             WelroVexApp app = WelroVexApp.GetMigApp();
             ReadArguments(app, args);
+            // 静默迁移 CUIX 时，配置文件的来源即当前版本
+            if (AppOperation.SilentMigrate == app.Operation)
+                app.FromVersion = app.CurrentVersion;
 
             try
             {
