@@ -40,7 +40,7 @@ namespace WelroVex.Tests
             string curAlias = ctx.CommandAliasFileName(ctx.CurrentVersion, ctx.CurrentLanguage);
             Directory.CreateDirectory(Path.GetDirectoryName(oldAlias));
             Directory.CreateDirectory(Path.GetDirectoryName(curAlias));
-            File.WriteAllLines(oldAlias, new[] { "; old aliases", "A,   *ARC", "MYC, *CIRCLE", "L,   *LINE" });
+            File.WriteAllLines(oldAlias, new[] { "; old aliases", "A,   *ARC", "L,   *LINE", "MYC, *CIRCLE" });
             File.WriteAllLines(curAlias, new[] { "A, *ARC", "L, *LINE" });
             ctx.MigrationConfig = FileType.CmdAlias;
 

@@ -520,7 +520,7 @@ namespace WelroVex
                 i++;
             }
 
-            if (cmd.CmdNameLine != "" && cmd.CmdParameter.Count != 0) cmdList.Add(cmd);
+            if (cmd.CmdNameLine != "") cmdList.Add(cmd);
             return cmdList;
 
         }

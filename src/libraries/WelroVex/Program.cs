@@ -20,9 +20,10 @@ namespace WelroVex
             if (AppOperation.SilentMigrate == app.Operation)
                 app.FromVersion = app.CurrentVersion;
 
+            bool silent = app.IsSilentMode || AppOperation.Compare == app.Operation;
             try
             {
-                if (app.IsSilentMode)
+                if (silent)
                 {
                     if (app.AppInitializeSilently())
                         app.RunSilently();
@@ -34,7 +35,7 @@ namespace WelroVex
             }
             catch (Exception ex)
             {
-                if (!app.IsSilentMode)
+                if (!silent)
                 {
                     ZwException zwEx = ex as ZwException;
                     MessageBoxUtility.MsgBox(zwEx != null ? zwEx.Description : ex.Message, MigResourceUtil.GetString("WelroVex"),
