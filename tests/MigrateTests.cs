@@ -65,6 +65,40 @@ namespace WelroVex.Tests
         }
 
         [Fact]
+        public void RoamableRootFileIsCopiedToTheCurrentVersion()
+        {
+            ZwCadMigrateContext ctx = TestEnv.Context();
+            ZwCadVer from = TestEnv.Ver("ZALDELIX_2019");
+            string oldFile = ctx.SupportPath(from, ctx.CurrentLanguage, true) + "zwcad.fmp";
+            Directory.CreateDirectory(Path.GetDirectoryName(oldFile));
+            File.WriteAllText(oldFile, "old map");
+            ctx.MigrationConfig = FileType.FontReplaceMapping;
+            Element elm = new Document(new SystemRegistryValidatorFactory()).AddElement("FontMappingFile", null,
+                SystemRegisterDeserializer.s_strItem, MigrateFileUtility.sRoamableRoot + @"\Support\zwcad.fmp", null);
+
+            MigrateFileUtility.SimpleDirectPathCopyFileAndWriteRegistry(ctx, from, ctx.CurrentVersion, elm, FileType.FontReplaceMapping, true,
+                ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage));
+
+            string newFile = ctx.SupportPath(ctx.CurrentVersion, ctx.CurrentLanguage, true) + "zwcad.fmp";
+            Assert.Equal(newFile, elm.Value);
+            Assert.Equal("old map", File.ReadAllText(newFile));
+        }
+
+        [Fact]
+        public void EarlierVersionInstallPathAndPathsOutsideItsRoots()
+        {
+            ZwCadMigrateContext ctx = TestEnv.Context();
+            ZwCadVer from = TestEnv.Ver("ZALDELIX_2019");
+
+            // not installed: a path under none of its folders stays as it is
+            Assert.Equal("/elsewhere/my.lin", MigrateFileUtility.GetCorrespondingFilePathOfCurrentVer(ctx, "/elsewhere/my.lin", from, ctx.CurrentVersion));
+
+            // installed, its InstallLocation without a trailing separator
+            TestEnv.Install(ctx, from, "ZALDELIX 2019", true);
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "ZALDELIX 2019"), ctx.ZwCadProductInstallPath(from, ctx.CurrentLanguage, false));
+        }
+
+        [Fact]
         public void WriteRegistryItemParsesTheTextFormsAndRefusesAWrongCount()
         {
             ZwCadMigrateContext ctx = TestEnv.Context();
@@ -137,6 +171,28 @@ namespace WelroVex.Tests
             Assert.Equal(new[] { @"profiles\default\config\ZWCADSEARCHPATH=C:\Support" }, handlers.Lines, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(new[] { "entry profiles", @"entry profiles\default", @"entry profiles\default\config", @"item profiles\default\config\GRIPS" },
                 handlers.Defaults, StringComparer.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void MigratorReportsSuccessWithoutAdditionalFiles()
+        {
+            ZwCadMigrateContext ctx = TestEnv.Context();
+            ZwCadVer from = TestEnv.Ver("ZALDELIX_2019");
+            using (RegistryKey key = ZwWinBase.SystemRegistry.OpenRegistry(ctx.ZwCadProductProfileRegistryEntry(from, ctx.CurrentLanguage) + @"\Default\Config", false, true))
+            {
+                key.SetValue("ZWCADSEARCHPATH", @"C:\Support");
+            }
+            ProfileHandlers handlers = new ProfileHandlers();
+            handlers.InitializeHandlers();
+            MigResult result = MigResult.Busy;
+            handlers.ProcedureFinishedCallback = (msg, res) => result = res;
+
+            Migrator migrator = new Migrator(ctx, handlers, new ProfileHandlers(), null);
+            migrator.Migrate();
+
+            Assert.True(migrator.ThreadWorker.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(MigResult.Succeed, result);
+            Assert.Equal(new[] { @"profiles\default\config\ZWCADSEARCHPATH=C:\Support" }, handlers.Lines, StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]

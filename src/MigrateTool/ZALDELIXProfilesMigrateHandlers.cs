@@ -582,13 +582,16 @@ namespace WelroVex.ManifestHandlers {
                 try {
                     string[] bitMapFiles = Directory.GetFiles(sSrcTempDirectory, searchPattern);
                     for (int i = 0; i < bitMapFiles.Count(); i++) {
-                        FileStream fs = new FileStream(bitMapFiles[i], FileMode.Open, FileAccess.Read);
-                        int count = (int)fs.Length;
-                        var srcBuf = new byte[count];
-                        fs.Read(srcBuf, 0, count);
-                        fs.Close();
-                        System.Drawing.Image img = System.Drawing.Image.FromStream(new MemoryStream(srcBuf));
-                        m_srcCuiTreeNodeList.cui_MenuGroup_image.Add(Path.GetFileName(bitMapFiles[i]), img);
+                        try {
+                            FileStream fs = new FileStream(bitMapFiles[i], FileMode.Open, FileAccess.Read);
+                            int count = (int)fs.Length;
+                            var srcBuf = new byte[count];
+                            fs.Read(srcBuf, 0, count);
+                            fs.Close();
+                            System.Drawing.Image img = System.Drawing.Image.FromStream(new MemoryStream(srcBuf));
+                            m_srcCuiTreeNodeList.cui_MenuGroup_image.Add(Path.GetFileName(bitMapFiles[i]), img);
+                        } catch {
+                        }
                     }
                 } catch {
                 }

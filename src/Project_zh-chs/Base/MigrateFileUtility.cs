@@ -67,20 +67,20 @@ namespace WelroVex
             string sCurInstallFolder = ctx.ZwCadProductInstallPath(toVer, ctx.CurrentLanguage, false);
 
             // 有Configfile根目录的文件
-            if (path.Length > sPreRoamableRootFolder.Length &&
+            if (!string.IsNullOrEmpty(sPreRoamableRootFolder) && path.Length > sPreRoamableRootFolder.Length &&
                 path.IndexOf(sPreRoamableRootFolder, 0, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
-                return sCurRoamableRootFolder.Trim(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreRoamableRootFolder.Length).Trim(new char[] { '\\' });
+                return sCurRoamableRootFolder.TrimEnd(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreRoamableRootFolder.Length).Trim(new char[] { '\\' });
             }
-            else if( path.Length > sPreLocalRootFolder.Length &&
+            else if( !string.IsNullOrEmpty(sPreLocalRootFolder) && path.Length > sPreLocalRootFolder.Length &&
                      path.IndexOf(sPreLocalRootFolder, 0, StringComparison.CurrentCultureIgnoreCase) == 0 )
             {
-                return sCurLocalRootFolder.Trim(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreLocalRootFolder.Length).Trim(new char[] { '\\' });
+                return sCurLocalRootFolder.TrimEnd(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreLocalRootFolder.Length).Trim(new char[] { '\\' });
             }
-            else if( path.Length > sPreInstallFolder.Length &&
+            else if( !string.IsNullOrEmpty(sPreInstallFolder) && path.Length > sPreInstallFolder.Length &&
                      path.IndexOf(sPreInstallFolder, 0, StringComparison.CurrentCultureIgnoreCase) == 0 )
             {
-                return sCurInstallFolder.Trim(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreInstallFolder.Length).Trim(new char[] { '\\' });
+                return sCurInstallFolder.TrimEnd(new char[] { '\\' }) + Constan.s_strPathSpliter + path.Substring(sPreInstallFolder.Length).Trim(new char[] { '\\' });
             }
 
             return path;
@@ -132,7 +132,7 @@ namespace WelroVex
             try
             {
                 // 做文件拷贝
-                MigrateFileUtility.SimpleFileCopyMigrate(elm.Value, desFile, bOverWrite);
+                MigrateFileUtility.SimpleFileCopyMigrate(valuePath, desFile, bOverWrite);
 
                 elm.Value = desFile;
 
@@ -265,8 +265,9 @@ namespace WelroVex
                 File.Copy(source, dest, bOverwrite);
             }
             // 访问要复制的文件的权限不够，或不能成功创建目标文件。
-            catch (System.UnauthorizedAccessException)
+            catch (System.UnauthorizedAccessException ex)
             {
+                throw new ZwBase.SystemExceptionCarrier("", "", ZwBase.FaultLevel.Critical, ex);
             }
 
             // sourceFileName或desFileName为null。
@@ -449,13 +450,18 @@ namespace WelroVex
                 }
 
                 string fileName;
-                fileName = curRootRegKey.GetValue(moudle, RegistryValueKind.String) as string;
+                try
+                {
+                    fileName = curRootRegKey.GetValue(moudle, RegistryValueKind.String) as string;
+                }
+                finally
+                {
+                    curRootRegKey.Close();
+                }
                 if (fileName == null)
                 {
                     return null;
                 }
-
-                curRootRegKey.Close();
 
                 ZwWinBase.ZwEnvironmentVarHandle evm =
                         new ZwWinBase.ZwEnvironmentVarHandle(
@@ -749,7 +755,7 @@ namespace WelroVex
                         break;
                     }
                 }
-                if (sourceFilePath != string.Empty)
+                if (bOverWrite && sourceFilePath != string.Empty)
                 {
                     SimpleFileCopyMigrate(sourceFilePath, destPath, bOverWrite);
                 }

@@ -178,12 +178,10 @@ namespace WelroVex
                 }
 
                 IAdditionalFilesMigrater additionalFilesMigrate = migrator.m_additionalFilesMigrate;
-                if (additionalFilesMigrate == null)
+                if (additionalFilesMigrate != null)
                 {
-                    return;
+                    additionalFilesMigrate.Migrate();
                 }
-
-                additionalFilesMigrate.Migrate();
             }
             catch (Exception ex)
             {

@@ -88,50 +88,59 @@ namespace WelroVex
                 return;
             }
 
-            Dictionary<string, string> att = elm.Attributs;
-            if (elm.Class == ZwXMLWin.SystemRegisterDeserializer.s_strItem)
+            try
             {
-                string strValueType = att == null ? null : (att.ContainsKey(ZwXMLWin.SystemRegisterDeserializer.s_strAttType) ? att[ZwXMLWin.SystemRegisterDeserializer.s_strAttType] : null);
-                if (string.IsNullOrEmpty(strValueType))
-                    throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("registry item without a \"{0}\" attribute", ZwXMLWin.SystemRegisterDeserializer.s_strAttType));
-
-                RegistryValueKind valueType = RegistryValueKind.None;
-                if (!Enum.TryParse<RegistryValueKind>(strValueType, out valueType) || !Enum.IsDefined(typeof(RegistryValueKind), valueType))
-                    throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unrecognized registry value type \"{0}\"", strValueType));
-
-                string strvalueCount = att.ContainsKey(ZwXMLWin.SystemRegisterDeserializer.s_strAttCount) ? att[ZwXMLWin.SystemRegisterDeserializer.s_strAttCount] : null;
-                int iValueCount = -1;
-                if (!string.IsNullOrEmpty(strvalueCount))
+                Dictionary<string, string> att = elm.Attributs;
+                if (elm.Class == ZwXMLWin.SystemRegisterDeserializer.s_strItem)
                 {
-                    if (!int.TryParse(strvalueCount, out iValueCount))
-                        throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unrecognized registry value count \"{0}\"", strvalueCount));
-                }
+                    string strValueType = att == null ? null : (att.ContainsKey(ZwXMLWin.SystemRegisterDeserializer.s_strAttType) ? att[ZwXMLWin.SystemRegisterDeserializer.s_strAttType] : null);
+                    if (string.IsNullOrEmpty(strValueType))
+                        throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("registry item without a \"{0}\" attribute", ZwXMLWin.SystemRegisterDeserializer.s_strAttType));
 
-                try
-                {
-                    WriteRegistryItem(ctx, curRegKey, elm.Name, valueType, iValueCount, elm.Value, isAppend);
+                    RegistryValueKind valueType = RegistryValueKind.None;
+                    if (!Enum.TryParse<RegistryValueKind>(strValueType, out valueType) || !Enum.IsDefined(typeof(RegistryValueKind), valueType))
+                        throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unrecognized registry value type \"{0}\"", strValueType));
+
+                    string strvalueCount = att.ContainsKey(ZwXMLWin.SystemRegisterDeserializer.s_strAttCount) ? att[ZwXMLWin.SystemRegisterDeserializer.s_strAttCount] : null;
+                    int iValueCount = -1;
+                    if (!string.IsNullOrEmpty(strvalueCount))
+                    {
+                        if (!int.TryParse(strvalueCount, out iValueCount))
+                            throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unrecognized registry value count \"{0}\"", strvalueCount));
+                    }
+
+                    try
+                    {
+                        WriteRegistryItem(ctx, curRegKey, elm.Name, valueType, iValueCount, elm.Value, isAppend);
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandlerUtility.HandleSysException(ctx, ex);
+                    }
                 }
-                catch (Exception ex)
+                else if (elm.Class == ZwXMLWin.SystemRegisterDeserializer.s_strEntry)
                 {
-                    ExceptionHandlerUtility.HandleSysException(ctx, ex);
+                    try
+                    {
+                        string itemName = elm.Name;
+                        if (!string.IsNullOrEmpty(itemName))
+                            itemName = EntityRefToPunctuaton(itemName);
+                        RegistryKey subKey = SystemRegistry.OpenRegistry(curRegKey, itemName, false, true);
+                        if (subKey != null)
+                            subKey.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandlerUtility.HandleSysException(ctx, ex);
+                    }
                 }
+                else
+                    throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unexpected class name \"{0}\"", elm.Class));
             }
-            else if (elm.Class == ZwXMLWin.SystemRegisterDeserializer.s_strEntry)
+            finally
             {
-                try
-                {
-                    string itemName = elm.Name;
-                    if (!string.IsNullOrEmpty(itemName))
-                        itemName = EntityRefToPunctuaton(itemName);
-                    SystemRegistry.OpenRegistry(curRegKey, itemName, false, true);
-                }
-                catch (Exception ex)
-                {
-                    ExceptionHandlerUtility.HandleSysException(ctx, ex);
-                }
+                curRegKey.Close();
             }
-            else
-                throw new LogicalException("ZWCADHandlers", "WriteRegistry", string.Format("unexpected class name \"{0}\"", elm.Class));
         }
 
         public static void WriteRegistryItem(ZwCadMigrateContext ctx, RegistryKey parentKey, string itemName, RegistryValueKind valueType, int iValueCount, string value, bool isAppend = false)
@@ -275,10 +284,11 @@ namespace WelroVex
                 return;
             }
             regEntryPath = regEntryPath.Trim('\\');
+            RegistryKey parentRegKey = null;
             try
             {
                 regEntryPath = EntityRefToPunctuaton(regEntryPath);
-                RegistryKey parentRegKey = SystemRegistry.OpenRegistry(regEntryPath, false, true);
+                parentRegKey = SystemRegistry.OpenRegistry(regEntryPath, false, true);
                 if (parentRegKey == null)
                 {
                     ctx.LogMedia.RecordError(string.Format("unable to access registry entry: \"{0}\"", regEntryPath));
@@ -289,14 +299,19 @@ namespace WelroVex
                 string childRegEntryPath = regEntryPath + @"\" + lanEntrypath;
                 RegistryKey childRegKey = SystemRegistry.OpenRegistry(childRegEntryPath, false, true);
                 if (childRegKey != null)
+                {
+                    childRegKey.Close();
                     parentRegKey.DeleteSubKeyTree(lanEntrypath, true);
-
-                parentRegKey.Close();
-
+                }
             }
             catch (Exception ex)
             {
                 ExceptionHandlerUtility.HandleSysException(ctx, ex);
+            }
+            finally
+            {
+                if (parentRegKey != null)
+                    parentRegKey.Close();
             }
         }
 
@@ -308,6 +323,7 @@ namespace WelroVex
             if (curRegKey == null)
                 throw new ZwCADMustHaveBeenRunAtLeastOnce(ctx.CurrentDisplayName);
             string currentName = curRegKey.GetValue("") as string;
+            curRegKey.Close();
             return currentName;
         }
 
@@ -328,9 +344,10 @@ namespace WelroVex
                 copyAndActiveName = curAriPrefix + "Default";
 
             string profilesRegEntryPath = ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage);
+            RegistryKey profileRegEntry = null;
             try
             {
-                RegistryKey profileRegEntry = SystemRegistry.OpenRegistry(profilesRegEntryPath, false, false);
+                profileRegEntry = SystemRegistry.OpenRegistry(profilesRegEntryPath, false, false);
                 if (profileRegEntry == null)
                     throw new ZwCADMustHaveBeenRunAtLeastOnce(ctx.CurrentDisplayName);
 
@@ -364,6 +381,11 @@ namespace WelroVex
             {
                 ExceptionHandlerUtility.HandleSysException(ctx, ex);
             }
+            finally
+            {
+                if (profileRegEntry != null)
+                    profileRegEntry.Close();
+            }
         }
 
         // set registry info
@@ -389,21 +411,24 @@ namespace WelroVex
                     string regPath = regEntryPath + repPath.Substring(0, pos);
 
                     RegistryKey regKey = SystemRegistry.OpenRegistry(regPath, false, true);
-                    string value = regKey.GetValue(itemName) as string;
-                    if (value == null)
+                    try
                     {
-                        XmlNode nodeLocation = item.SelectSingleNode("DefaultLocation");
-                        if (nodeLocation == null)
+                        string value = regKey.GetValue(itemName) as string;
+                        if (value == null)
                         {
-                            regKey.Close();
-                            continue;
+                            XmlNode nodeLocation = item.SelectSingleNode("DefaultLocation");
+                            if (nodeLocation == null)
+                                continue;
+                            string path = envVarHandle.Replace(nodeLocation.InnerText);
+                            if (path != null && (-1 != path.IndexOf("_CURLAN_", StringComparison.CurrentCultureIgnoreCase)))
+                                path = path.Replace("_CURLAN_", ctx.CurrentLanguage.ToString().Replace('_', '-'));
+                            regKey.SetValue(itemName, path, RegistryValueKind.String);
                         }
-                        string path = envVarHandle.Replace(nodeLocation.InnerText);
-                        if (path != null && (-1 != path.IndexOf("_CURLAN_", StringComparison.CurrentCultureIgnoreCase)))
-                            path = path.Replace("_CURLAN_", ctx.CurrentLanguage.ToString().Replace('_', '-'));
-                        regKey.SetValue(itemName, path, RegistryValueKind.String);
                     }
-                    regKey.Close();
+                    finally
+                    {
+                        regKey.Close();
+                    }
                 }
             }
             catch (Exception ex)

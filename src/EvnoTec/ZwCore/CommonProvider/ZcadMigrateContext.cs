@@ -139,7 +139,7 @@ namespace WelroVex
         {
             get
             {
-                BasicProductInfo basicProduct = m_curBasicProductInfo;
+                BasicProductInfo basicProduct = CurBasicProductInfo;
                 if(basicProduct != null)
                 {
                     return basicProduct.displayName;
@@ -278,14 +278,14 @@ namespace WelroVex
         public ZwCadMigrateContext.BasicProductInfo GetProductInfo(ZwCadVer ver, AppLanguage lan)
         {
             String str = String.Empty;
-            if (m_curBasicProductInfo.platform == Platform.Platform32)
+            if (CurBasicProductInfo.platform == Platform.Platform32)
                 str = ZwCadProductInfoRegistry32Entry();
             else
                 str = ZwCadProductInfoRegistry64Entry();
             if (!String.IsNullOrEmpty(str))
             {
                 BasicProductInfo basicInfo = CreateProductInfo(ver, lan, str + ZwCADProductId.ProductID(ver, lan),
-                    m_curBasicProductInfo.platform);
+                    CurBasicProductInfo.platform);
                 return basicInfo;
             }
             else
@@ -381,7 +381,7 @@ namespace WelroVex
             if (ver.key() == this.CurrentVersion.key() && lan == CurrentLanguage)
             {
                 // 当前迁移向导位于安装目录下
-                path = Assembly.GetExecutingAssembly().Location;
+                path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             }
             else
             {
@@ -391,7 +391,7 @@ namespace WelroVex
                     return null;
                 path = basicProduct.installPath;
             }
-            path = Path.GetDirectoryName(path).TrimEnd('\\');
+            path = path.TrimEnd('\\');
             if (String.IsNullOrEmpty(path))
                 return null;
             return bWithEndSlash ? path + "\\" : path;
@@ -588,7 +588,10 @@ namespace WelroVex
                 String regAppPath = ZwCadProductRegistryRootEntry(bsc.appVer, bsc.appLan);
                 RegistryKey regKey = SystemRegistry.OpenRegistry(regAppPath, false, false);
                 if (regKey != null)
+                {
+                    regKey.Close();
                     m_installedProducts.Add(bsc);
+                }
             }
         }
         /// <summary>

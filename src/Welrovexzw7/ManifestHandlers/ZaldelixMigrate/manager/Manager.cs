@@ -41,7 +41,7 @@ namespace WelroVex.ManifestHandlers.ZaldelixMigrate {
             return loadRelatedPartialCuix(fileDir, bConvertFromAcad, mctx, this.InternalNamedDatabaseSet, this.ProductVersion);
         }
         public ZcUd.FilerStatus loadCuixFile(string cuixFile, bool bConvertFromAcad) {
-            return loadCuixFile(cuixFile, true, this.InternalNamedDatabaseSet, this.ProductVersion);
+            return loadCuixFile(cuixFile, bConvertFromAcad, this.InternalNamedDatabaseSet, this.ProductVersion);
         }
         internal static ZcUd.FilerStatus loadRelatedPartialCuix(string fileDir, bool bConvertFromAcad, ZcUd.MergeContext mctx, DatabaseSet dbSet, Version version) {
             ZcUd.FilerStatus res = ZcUd.FilerStatus.eOk;
@@ -72,7 +72,7 @@ namespace WelroVex.ManifestHandlers.ZaldelixMigrate {
                 if (!System.IO.File.Exists(szfilepath)) {
                     continue;
                 }
-                if (loadCuixFile(szfilepath, true, dbSet, version) != ZcUd.FilerStatus.eOk) {
+                if (loadCuixFile(szfilepath, bConvertFromAcad, dbSet, version) != ZcUd.FilerStatus.eOk) {
                     continue;
                 }
 

@@ -520,7 +520,7 @@ namespace WelroVex.ManifestHandlers
             if (string.IsNullOrEmpty(elm.Value) || string.IsNullOrEmpty(System.IO.Path.GetDirectoryName(elm.Value)))
             {
                 string searchPath = WelroVexXML.AcquireMoudelDefaultLocationFromElmName(elm.Name);
-                searchPath = MigrateFileUtility.ReplaceRoamalerRootFolder(ctx, searchPath, ctx.CurrentVersion) + @"\zwcad.fmp";
+                searchPath = MigrateFileUtility.ReplaceRoamalerRootFolder(ctx, searchPath, FromVersion) + @"\zwcad.fmp";
                 elm.Value = searchPath;
             }
 
