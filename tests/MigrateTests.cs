@@ -196,6 +196,26 @@ namespace WelroVex.Tests
         }
 
         [Fact]
+        public void ReporterStartsAFreshLogAfterReset()
+        {
+            TestEnv.Context();
+            string log = Path.GetTempFileName();
+            using (ZwMigrateReporter reporter = new ZwMigrateReporter())
+            {
+                reporter.RecordError("old error");
+                reporter.RecordEvent("old event");
+                reporter.ResetRecord();
+                reporter.RecordEvent("new event");
+                reporter.Flush(log);
+            }
+            string text = File.ReadAllText(log);
+            File.Delete(log);
+
+            Assert.Contains("new event", text);
+            Assert.DoesNotContain("old", text);
+        }
+
+        [Fact]
         public void DefaultMigrateItemChoosesTheRecommendedItemsTheVersionAllows()
         {
             ZwCadMigrateContext ctx = TestEnv.Context();

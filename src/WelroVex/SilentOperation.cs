@@ -111,6 +111,13 @@ namespace WelroVex
                     WelroVexApp.GetMigApp().SilentFeedback(SilentCallResult.sUnused, SilentCallResult.sException);
                     return;
                 }
+                finally
+                {
+                    if (File.Exists(strUnzippedFile))
+                    {
+                        File.Delete(strUnzippedFile);
+                    }
+                }
                 WelroVexApp.GetMigApp().SilentFeedback(SilentCallResult.sUnused, SilentCallResult.sJobDone);
             }
             catch (Exception)//unexpected exception
@@ -122,6 +129,7 @@ namespace WelroVex
 
         public void PackSilently()
         {
+            string strZippedFile = null;
             try
             {
                 if (string.IsNullOrEmpty(m_sourcePath))
@@ -145,7 +153,7 @@ namespace WelroVex
                     }
                 }
 
-                string strZippedFile = IOPath.GetTempFileName();
+                strZippedFile = IOPath.GetTempFileName();
                 if (string.IsNullOrEmpty(strZippedFile) || !File.Exists(strZippedFile))
                 {
                     WelroVexApp.GetMigApp().SilentFeedback(SilentCallResult.sUnused, SilentCallResult.sException);
@@ -201,6 +209,13 @@ namespace WelroVex
                 WelroVexApp.GetMigApp().SilentFeedback(SilentCallResult.sUnused, SilentCallResult.sException);
                 return;
             }
+            finally
+            {
+                if (!string.IsNullOrEmpty(strZippedFile) && File.Exists(strZippedFile))
+                {
+                    File.Delete(strZippedFile);
+                }
+            }
         }
 
         protected void UpdateTimeStamp(DateTime datetime)
@@ -214,30 +229,36 @@ namespace WelroVex
                 return;
             }
 
-            using (ZwXML.Document xmlDoc = new ZwXML.Document(new SystemRegistryValidatorFactory()))
+            try
             {
-                string path = ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage);
-                RegistryKey rk = SystemRegistry.OpenRegistry(path, true, false);
-                using (SystemRegisterDeserializer deserialize = new SystemRegisterDeserializer(rk))
+                using (ZwXML.Document xmlDoc = new ZwXML.Document(new SystemRegistryValidatorFactory()))
                 {
-                    xmlDoc.Deserialize(deserialize);
+                    string path = ctx.ZwCadProductProfileRegistryEntry(ctx.CurrentVersion, ctx.CurrentLanguage);
+                    RegistryKey rk = SystemRegistry.OpenRegistry(path, true, false);
+                    using (SystemRegisterDeserializer deserialize = new SystemRegisterDeserializer(rk))
+                    {
+                        xmlDoc.Deserialize(deserialize);
+                    }
+                    using (XMLFileSerializer serializer = new XMLFileSerializer(strTmpXMLEvidenceFile))
+                    {
+                        xmlDoc.Serialize(serializer);
+                    }
                 }
-                using (XMLFileSerializer serializer = new XMLFileSerializer(strTmpXMLEvidenceFile))
+                using (FileStream unZippedStream = File.Open(strTmpXMLEvidenceFile, FileMode.Open, FileAccess.Read))
                 {
-                    xmlDoc.Serialize(serializer);
+                    using (FileStream zippedStream = File.Open(m_localEvidenceXMLFilePath, FileMode.Create, FileAccess.ReadWrite))
+                    {
+                        if (ZCSTimeStampHelper.AddTimeStampAndWriteTo(unZippedStream, datetime, zippedStream) == null)
+                            throw new System.Exception();
+                    }
                 }
             }
-            using (FileStream unZippedStream = File.Open(strTmpXMLEvidenceFile, FileMode.Open, FileAccess.Read))
+            finally
             {
-                using (FileStream zippedStream = File.Open(m_localEvidenceXMLFilePath, FileMode.Create, FileAccess.ReadWrite))
+                if (File.Exists(strTmpXMLEvidenceFile))
                 {
-                    if (ZCSTimeStampHelper.AddTimeStampAndWriteTo(unZippedStream, datetime, zippedStream) == null)
-                        throw new System.Exception();
+                    File.Delete(strTmpXMLEvidenceFile);
                 }
-            }
-            if (File.Exists(strTmpXMLEvidenceFile))
-            {
-                File.Delete(strTmpXMLEvidenceFile);
             }
         }
 

@@ -45,11 +45,14 @@ namespace WelroVex
                 if (m_profilesName == null)
                 {
                     System.Collections.Generic.List<string> listProfilesName = new System.Collections.Generic.List<string>();
-                    foreach (System.Collections.Generic.KeyValuePair<string, ZwXML.Element> pair in m_profile.Root.SubElements)
+                    if (m_profile.Root != null)
                     {
-                        if (pair.Value.Class == SystemRegisterDeserializer.s_strEntry && !string.IsNullOrEmpty(pair.Value.Name))
+                        foreach (System.Collections.Generic.KeyValuePair<string, ZwXML.Element> pair in m_profile.Root.SubElements)
                         {
-                            listProfilesName.Add(pair.Value.Name);
+                            if (pair.Value.Class == SystemRegisterDeserializer.s_strEntry && !string.IsNullOrEmpty(pair.Value.Name))
+                            {
+                                listProfilesName.Add(pair.Value.Name);
+                            }
                         }
                     }
                     m_profilesName = listProfilesName.ToArray();

@@ -421,6 +421,7 @@ namespace WelroVex
         private void cbInstalledProducts_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             EnableCheckboxes();
+            m_migCtx.MigrationConfig &= GetMigratableTypes();
             RefreshMigrateSelection(true);
         }
         #endregion

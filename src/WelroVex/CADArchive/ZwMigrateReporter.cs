@@ -196,6 +196,7 @@ namespace WelroVex
         {
             if (m_logDoc != null)
                 m_logDoc.Dispose();
+            m_logEvent = m_logFailure = m_logError = null;
 
             m_logDoc = new Document(new ZwXMLWin.ValidatorFactory());
             m_logDoc.AddElement("MigLog", m_logDoc.GenerateReasonableId(), null, null, null);

@@ -35,7 +35,10 @@ namespace WelroVex
             }
             catch (Exception ex)
             {
-                if (!silent)
+                Environment.ExitCode = 1;
+                if (silent)
+                    app.SilentFeedback(SilentCallResult.sUnused, SilentCallResult.sException);
+                else
                 {
                     ZwException zwEx = ex as ZwException;
                     MessageBoxUtility.MsgBox(zwEx != null ? zwEx.Description : ex.Message, MigResourceUtil.GetString("WelroVex"),

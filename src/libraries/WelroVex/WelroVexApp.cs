@@ -484,36 +484,32 @@ namespace WelroVex
                 string cuiPath = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
                                                                        MigrateContext.CurrentLanguage, true) + @"Support\ZALDELIX.CUIX";
 
-                if(!File.Exists(cuiPath))
+                if(File.Exists(cuiPath))
                 {
-                    return;
+                    ZALDELIXProfilesMigrateHandlers welroVexRegistry = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
+                    welroVexRegistry.CUIXPathHandler(MigrateContext,
+                                                       cuiPath,
+                                                       tempCuiPath,
+                                                       "ZALDELIX.CUIX");
+
+                    CopyTempCuixToAppdata(tempCuiPath, cuiPath);
                 }
-
-                ZALDELIXProfilesMigrateHandlers welroVexRegistry = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
-                welroVexRegistry.CUIXPathHandler(MigrateContext,
-                                                   cuiPath,
-                                                   tempCuiPath,
-                                                   "ZALDELIX.CUIX");
-
-                CopyTempCuixToAppdata(tempCuiPath, cuiPath);
 
                 #endregion
                 #region ZWCADSTD.CUIX
                 string cuiStdPath = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
                                                                        MigrateContext.CurrentLanguage, true) + @"Support\ZWCADSTD.CUIX";
 
-                if(!File.Exists(cuiStdPath))
+                if(File.Exists(cuiStdPath))
                 {
-                    return;
+                    ZALDELIXProfilesMigrateHandlers welroVexRegistryStd = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
+                    welroVexRegistryStd.CUIXPathHandler(MigrateContext,
+                                                       cuiStdPath,
+                                                       tempCuiStdPath,
+                                                       CUIX_STD);
+
+                    CopyTempCuixToAppdata(tempCuiStdPath, cuiStdPath);
                 }
-
-                ZALDELIXProfilesMigrateHandlers welroVexRegistryStd = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
-                welroVexRegistryStd.CUIXPathHandler(MigrateContext,
-                                                   cuiStdPath,
-                                                   tempCuiStdPath,
-                                                   CUIX_STD);
-
-                CopyTempCuixToAppdata(tempCuiStdPath, cuiStdPath);
                 #endregion
                 #region ZALDELIX365.CUIX
                 string cui365Path = MigrateContext.ZwCadConfigFilesRoot(MigrateContext.CurrentVersion,
@@ -573,13 +569,19 @@ namespace WelroVex
             }
             else
             {
-                if(File.Exists(sTempCuiFilePath))
+                try
                 {
-                    File.Copy(sTempCuiFilePath, sCuiFilePath, true);
-                }
+                    if(File.Exists(sTempCuiFilePath))
+                    {
+                        File.Copy(sTempCuiFilePath, sCuiFilePath, true);
+                    }
 
-                key.SetValue(valueName, 1);
-                key.Close();
+                    key.SetValue(valueName, 1);
+                }
+                finally
+                {
+                    key.Close();
+                }
             }
         }
 
@@ -863,17 +865,22 @@ namespace WelroVex
                 Microsoft.Win32.RegistryKey migStateRootKey = ZwWinBase.SystemRegistry.OpenRegistry(regRootKey, false, true);
                 if (null != migStateRootKey)
                 {
-                    object val = migStateRootKey.GetValue("AutoMigrate");
-                    if (null != val)
+                    try
                     {
-                        MigrateState un0State = (MigrateState)val;
-                        if (MigrateState.kMigrated == un0State)
-                            state = MigrateState.kMigrated;
+                        object val = migStateRootKey.GetValue("AutoMigrate");
+                        if (null != val)
+                        {
+                            MigrateState un0State = (MigrateState)val;
+                            if (MigrateState.kMigrated == un0State)
+                                state = MigrateState.kMigrated;
+                        }
+
+                        migStateRootKey.SetValue("AutoMigrate", (int)state, RegistryValueKind.DWord);
                     }
-
-                    migStateRootKey.SetValue("AutoMigrate", (int)state, RegistryValueKind.DWord);
-
-                    migStateRootKey.Close();
+                    finally
+                    {
+                        migStateRootKey.Close();
+                    }
                 }
 
             }

@@ -221,7 +221,7 @@ namespace WelroVex.Distributor
             Dictionary<string, ZwXML.Element> dicSubElm = rootElm.SubElements;
 
             if (dicSubElm == null)
-                return MigResult.Succeed;
+                dicSubElm = new Dictionary<string, ZwXML.Element>();
 
             foreach (KeyValuePair<string, ZwXML.Element> pairItem in dicSubElm)
             {
@@ -256,7 +256,16 @@ namespace WelroVex.Distributor
                 }
                 catch (System.Exception e)
                 {
-                    HandleSysException(e);
+                    try
+                    {
+                        HandleSysException(e);
+                    }
+                    catch (ZwMigrateAbortDistributingException)
+                    {
+                        EndConfig();
+                        this.Dispose();
+                        throw;
+                    }
                 }
 
             }
@@ -328,7 +337,7 @@ namespace WelroVex.Distributor
             if (elm.Attributs == null)
                 throw new InvalidInputPackException("missing entry name information");
 
-            string sEntry = elm.Attributs[MigrateConstant.sEntryName];
+            string sEntry = elm.Attributs.ContainsKey(MigrateConstant.sEntryName) ? elm.Attributs[MigrateConstant.sEntryName] : null;
 
             if (String.IsNullOrEmpty(sEntry))
                 throw new InvalidInputPackException("missing entry name information");
@@ -341,7 +350,7 @@ namespace WelroVex.Distributor
             if (elm.Attributs == null)
                 throw new InvalidInputPackException("missing migrate method information");
 
-            string sMigMethod = elm.Attributs[MigrateConstant.sMigrateMethodName];
+            string sMigMethod = elm.Attributs.ContainsKey(MigrateConstant.sMigrateMethodName) ? elm.Attributs[MigrateConstant.sMigrateMethodName] : null;
 
             if (String.IsNullOrEmpty(sMigMethod))
                 throw new InvalidInputPackException("missing migrate method information");
