@@ -154,10 +154,10 @@ namespace WelroVex
             }
 
             ZwCadVer fver = WelroVexApp.GetMigApp().FromVersion;
-            string 双升 = ctx.CurBasicProductInfo.displayVersion.Substring(3, 1);//显示当前版本
+            string displayMinorVersion = ctx.CurBasicProductInfo.displayVersion.Substring(3, 1);//显示当前版本
             for (int i = 0; i < reg_key.ncnt; i++)  //GRIPS原版只能一个版本一个版本升级
             {
-                if (reg_key.reg_keys[i, 0] == itemName && fver.key() <= int.Parse(reg_key.reg_keys[i, 1]) && ((int.Parse(双升) >= 1 && ctx.CurrentVersion.key() == int.Parse(reg_key.reg_keys[i, 1])) || ctx.CurrentVersion.key() > int.Parse(reg_key.reg_keys[i, 1])) && reg_key.reg_keys[i, 2] == value)
+                if (reg_key.reg_keys[i, 0] == itemName && fver.key() <= int.Parse(reg_key.reg_keys[i, 1]) && ((int.Parse(displayMinorVersion) >= 1 && ctx.CurrentVersion.key() == int.Parse(reg_key.reg_keys[i, 1])) || ctx.CurrentVersion.key() > int.Parse(reg_key.reg_keys[i, 1])) && reg_key.reg_keys[i, 2] == value)
                 {
                     value = reg_key.reg_keys[i, 3];
                 }

@@ -486,11 +486,11 @@ namespace WelroVex
 
                 if(File.Exists(cuiPath))
                 {
-                    ZALDELIXProfilesMigrateHandlers welroVexRegistry = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
-                    welroVexRegistry.CUIXPathHandler(MigrateContext,
-                                                       cuiPath,
-                                                       tempCuiPath,
-                                                       "ZALDELIX.CUIX");
+                    ZALDELIXProfilesMigrateHandlers cuiHandler = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
+                    cuiHandler.CUIXPathHandler(MigrateContext,
+                                               cuiPath,
+                                               tempCuiPath,
+                                               "ZALDELIX.CUIX");
 
                     CopyTempCuixToAppdata(tempCuiPath, cuiPath);
                 }
@@ -502,11 +502,11 @@ namespace WelroVex
 
                 if(File.Exists(cuiStdPath))
                 {
-                    ZALDELIXProfilesMigrateHandlers welroVexRegistryStd = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
-                    welroVexRegistryStd.CUIXPathHandler(MigrateContext,
-                                                       cuiStdPath,
-                                                       tempCuiStdPath,
-                                                       CUIX_STD);
+                    ZALDELIXProfilesMigrateHandlers cuiStdHandler = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
+                    cuiStdHandler.CUIXPathHandler(MigrateContext,
+                                                  cuiStdPath,
+                                                  tempCuiStdPath,
+                                                  CUIX_STD);
 
                     CopyTempCuixToAppdata(tempCuiStdPath, cuiStdPath);
                 }
@@ -520,11 +520,11 @@ namespace WelroVex
                     return;
                 }
 
-                ZALDELIXProfilesMigrateHandlers welroVexRegistry365 = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
-                welroVexRegistry365.CUIXPathHandler(MigrateContext,
-                                                   cui365Path,
-                                                   tempCui365Path,
-                                                   CUIX_365);
+                ZALDELIXProfilesMigrateHandlers cui365Handler = new ZALDELIXProfilesMigrateHandlers(this.FromVersion, MigrateContext, null);
+                cui365Handler.CUIXPathHandler(MigrateContext,
+                                              cui365Path,
+                                              tempCui365Path,
+                                              CUIX_365);
 
                 CopyTempCuixToAppdata(tempCui365Path, cui365Path);
 
@@ -704,28 +704,28 @@ namespace WelroVex
 
             string strAsbMigMgrFile = Assembly.GetExecutingAssembly().Location;
             if (string.IsNullOrEmpty(strAsbMigMgrFile))
-                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "EvviBex.dll"));
+                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "ZwMigMgr.dll"));
 
             string strAsbPath = Path.GetDirectoryName(strAsbMigMgrFile);
             if (string.IsNullOrEmpty(strAsbPath))
-                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "EvviBex.dll"));
+                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "ZwMigMgr.dll"));
 
             string strMigMgrPath = strAsbPath.TrimEnd('\\') + @"\ZwMigMgr.dll";
             if (!File.Exists(strMigMgrPath))
-                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "EvviBex.dll"));
+                throw new FileNotExistsException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("MissingFileX"), "ZwMigMgr.dll"));
 
             m_migMgrAssembly = Assembly.LoadFile(strMigMgrPath);
             if (null == m_migMgrAssembly)
-                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "EvviBex.dll"));
+                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "ZwMigMgr.dll"));
 
             string strFactoryName = GetMigratorMgrFactoryNameOfCurrentVersion();
             object tmpObject = m_migMgrAssembly.CreateInstance(strFactoryName);
             if (null == tmpObject)
-                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "EvviBex.dll"));
+                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "ZwMigMgr.dll"));
 
              m_migFactory = tmpObject as IMigratorFactory;
              if (null == m_migFactory)
-                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "EvviBex.dll"));
+                throw new AssemblyException(this.GetType().FullName, "LoadMigMgr", string.Format(MigResourceUtil.GetString("FailToLoadFileX"), "ZwMigMgr.dll"));
         }
 
         public string PackPath
@@ -870,8 +870,8 @@ namespace WelroVex
                         object val = migStateRootKey.GetValue("AutoMigrate");
                         if (null != val)
                         {
-                            MigrateState un0State = (MigrateState)val;
-                            if (MigrateState.kMigrated == un0State)
+                            MigrateState savedState = (MigrateState)val;
+                            if (MigrateState.kMigrated == savedState)
                                 state = MigrateState.kMigrated;
                         }
 

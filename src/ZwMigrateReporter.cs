@@ -86,7 +86,7 @@ namespace WelroVex
 
         #endregion
 
-        #region WelroVex.
+        #region IZwMigrateReporter 接口函数
 
         public void RecordSilently(ZwBase.IException e)
         {
