@@ -147,8 +147,7 @@ namespace WelroVex
             }
             else
             {
-                int l = ~((int)fm);
-                m_migCtx.MigrationConfig &= (FileType)l;
+                m_migCtx.MigrationConfig &= ~fm;
             }
             
             RefreshMigrateSelection(true);
@@ -276,7 +275,7 @@ namespace WelroVex
         /// </summary>
         protected FileType GetMigratableTypes()
         {
-            InstalledProductObject obj = cbInstalledProducts.SelectedItem == null ? null : cbInstalledProducts.SelectedItem as InstalledProductObject;
+            InstalledProductObject obj = cbInstalledProducts.SelectedItem as InstalledProductObject;
             if (obj == null) return FileType.Unkown;
 
             ZwCadVer    ver = obj.Version  ;

@@ -55,8 +55,7 @@ namespace WelroVex
         public static Icon GetIcon(string sID, System.Drawing.Size sSize)
         {
             if (null == mMigResDll) return null;
-            object obj =mMigResDll.getResourceIcon(sID, sSize);
-            return obj as Icon;
+            return mMigResDll.getResourceIcon(sID, sSize) as Icon;
         }
         /// <summary>
         /// 获取图片对象
@@ -67,8 +66,7 @@ namespace WelroVex
         public static Bitmap GetBitmap(string sID, System.Drawing.Size sSize)
         {
             if (null == mMigResDll)return null;
-            object obj = mMigResDll.getResourceBitmap(sID, sSize);
-            return obj as Bitmap;
+            return mMigResDll.getResourceBitmap(sID, sSize) as Bitmap;
         }
         /// <summary>
         /// 获得图片，提供给wpf使用
@@ -78,9 +76,7 @@ namespace WelroVex
         public static ImageSource GetWpfIco(string icoName)
         {
             if (null == mMigResDll) return null;
-            object oObject = mMigResDll.getResourceIcon(icoName, new System.Drawing.Size(16, 16));
-            ImageSource bImageSource = oObject as ImageSource;
-            return bImageSource;
+            return mMigResDll.getResourceIcon(icoName, new System.Drawing.Size(16, 16)) as ImageSource;
         }
         /// <summary>
         /// 获取某个资源的对象

@@ -28,16 +28,14 @@ namespace WelroVex
                 return path;
             }
 
-            string sFindString = sRoamableRoot;
-
-            if (path.IndexOf(sFindString, StringComparison.CurrentCultureIgnoreCase) == 0)
+            if (path.IndexOf(sRoamableRoot, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
                 string sRoamableRootFolder = ctx.ZwCadConfigFilesRoot(ver, ctx.CurrentLanguage, false);
                 if (string.IsNullOrEmpty(sRoamableRootFolder))
                 {
                     return path;
                 }
-                path = path.Remove(0, sFindString.Length);
+                path = path.Remove(0, sRoamableRoot.Length);
                 path = sRoamableRootFolder + path;
             }
 
@@ -537,8 +535,7 @@ namespace WelroVex
         /// <returns></returns>
         public static string StrRemoveSpace(string str)
         {
-            string cmdName = System.Text.RegularExpressions.Regex.Replace(str, @"\s", "");
-            return cmdName;
+            return System.Text.RegularExpressions.Regex.Replace(str, @"\s", "");
         }
 
         public static readonly string sRoamableRoot = "%roamablerootfolder%";
@@ -630,9 +627,7 @@ namespace WelroVex
 
 
                 }
-                string[] data1 = new string[data.Count];
-                data.CopyTo(data1);
-                string[] result = destStr.Concat(data1).ToArray();
+                string[] result = destStr.Concat(data).ToArray();
                 File.WriteAllLines(destPath, result, System.Text.Encoding.Default);
 
             }

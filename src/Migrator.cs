@@ -98,9 +98,7 @@ namespace WelroVex
 
             try
             {
-                string sKeyName;
-
-                sKeyName = ctx.ZwCadProductProfileRegistryEntry(fromVer, ctx.CurrentLanguage );
+                string sKeyName = ctx.ZwCadProductProfileRegistryEntry(fromVer, ctx.CurrentLanguage );
                 if (!string.IsNullOrEmpty(sKeyName))
                 {
                     /* 遍历注册表迁移数据 */

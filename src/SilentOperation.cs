@@ -52,8 +52,7 @@ namespace WelroVex
                     return;
                 }
                 
-                DateTime? utc;
-                utc = null;
+                DateTime? utc = null;
                 using (FileStream stream = File.Open(m_sourcePath,FileMode.Open,FileAccess.Read))
                 {
                     using (FileStream unZipStream = File.Open(strUnzippedFile, FileMode.OpenOrCreate, FileAccess.ReadWrite))

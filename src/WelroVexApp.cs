@@ -384,7 +384,7 @@ namespace WelroVex
 
             try
             {
-                MigResourceUtil instance = new MigResourceUtil(strLan);
+                new MigResourceUtil(strLan);
                 ProductGUIDManager.LoadResource();
                 ProductVerMgr.LoadResource();
             }
@@ -818,8 +818,7 @@ namespace WelroVex
                         if (null == valObj)
                             return FileType.Unkown;
 
-                        int val = (int)valObj;
-                        return (FileType)val;
+                        return (FileType)(int)valObj;
                     }
                 }
                 catch(Exception)

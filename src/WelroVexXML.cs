@@ -72,9 +72,7 @@ namespace WelroVex
 
                 // originate path from doc
                 string srcPath = node.SelectSingleNode(sSrcRegKeyNode).InnerText;
-                ZwXML.XMLPath xmlPath = new ZwXML.XMLPath(srcPath);
-
-                return xmlPath;
+                return new ZwXML.XMLPath(srcPath);
             }
             return null;
         }
@@ -96,9 +94,7 @@ namespace WelroVex
                     continue;
 
                 // originate path from doc
-                ZwXML.XMLPath xmlpath = new ZwXML.XMLPath(fullModuleName);
-
-                return xmlpath;
+                return new ZwXML.XMLPath(fullModuleName);
             }
             return null;
         }
@@ -108,13 +104,7 @@ namespace WelroVex
                 return null;
 
             XmlNodeList versionNodes = targetXML.GetElementsByTagName(sVersionNode);
-            string strVer = string.Empty;
-            strVer = versionNodes[0].InnerText;
-
-
-            Version ver = new Version(strVer);
-
-            return ver;
+            return new Version(versionNodes[0].InnerText);
         }
         public static string AcquireMoudelDefaultLocationFromElmName(string elmName)
         {

@@ -263,9 +263,8 @@ namespace WelroVex
         public FileType GetMigratableTypes(ZwCadVer ver, AppLanguage lan)
         {
             // 暂时全部支持
-            FileType ft = FileType.All;
             if (ver.key() > ZwCadVer.Earlier.key())
-                return ft;
+                return FileType.All;
             else
                 return FileType.Unkown;
         }
@@ -284,9 +283,8 @@ namespace WelroVex
                 str = ZwCadProductInfoRegistry64Entry();
             if (!String.IsNullOrEmpty(str))
             {
-                BasicProductInfo basicInfo = CreateProductInfo(ver, lan, str + ZwCADProductId.ProductID(ver, lan),
+                return CreateProductInfo(ver, lan, str + ZwCADProductId.ProductID(ver, lan),
                     CurBasicProductInfo.platform);
-                return basicInfo;
             }
             else
                 return (null);

@@ -194,12 +194,10 @@ namespace WelroVex
         #region HELP
         private ImageSource ToImageSource(System.Drawing.Icon icon)
         {
-            ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(
+            return Imaging.CreateBitmapSourceFromHIcon(
                 icon.Handle,
                 Int32Rect.Empty,
                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-
-            return imageSource;
         }
         #endregion
 

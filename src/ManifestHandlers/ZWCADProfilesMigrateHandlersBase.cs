@@ -455,9 +455,6 @@ namespace WelroVex.ManifestHandlers
             string toPath;
             string fromPath;
 
-            string tv = elm.Value;
-            tv = tv.Trim(';');
-
             string[] fromPathAry = elm.Value.Split(';');
             string[] destPathAry = new string[fromPathAry.Length];
             for (int i = 0; i < fromPathAry.Length; i++)
