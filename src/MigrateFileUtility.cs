@@ -834,7 +834,7 @@ namespace WelroVex
 
                 if (indexOfItem == -1)
                 {
-                    //3.没有则添加
+                    //没有则添加
                     destNewTool.Add(destNode);
                 }
 

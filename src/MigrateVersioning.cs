@@ -7,7 +7,7 @@ namespace WelroVex
     {
         public static String VersionRegNames(ZwCadVer ver)
         {
-            if (ver.key() == 0)
+            if (ver.key() == ZwCadVer.Unkown.key())
                 return String.Empty;
             else
             {

@@ -906,7 +906,7 @@ namespace WelroVex
                 object val = regRoot.GetValue("AutoMigrate");
                 if (null == val)
                 {
-                    regRoot.SetValue("AutoMigrate", 1);
+                    regRoot.SetValue("AutoMigrate", (int)MigrateState.kNeedMigrated);
                     regRoot.Close();
                     return true;
                 }

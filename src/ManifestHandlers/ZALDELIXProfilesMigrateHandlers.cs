@@ -475,7 +475,7 @@ namespace WelroVex.ManifestHandlers {
 
         protected void DealNoSrcNode(ZcUd.CuiObject srcPObject, ZcUd.CuiObject destObject, ZcUd.CuiObject destPObject) {
             if (srcPObject != null) { //ZDS存在 修改 删除 
-                //3.修改的时候比较
+                //修改的时候比较
                 if (destObject.ModifiedRev != null && destPObject != null) {
                     //源中没有对应菜单,又为通过ZDS希望修改的，但也可能修改属性，这是修改后的版本比Version小，是有可能是通过Ribbon处理出的新项目
                     if (CompareVersion(destObject.ModifiedRev, m_CurVer) <= 0) {
